@@ -1,0 +1,98 @@
+using System;
+using System.Windows.Forms;
+using EnvDTE;
+using Microsoft.VisualStudio.VCCodeModel;
+
+namespace InvAddInWiz7
+{
+	public class InvCommandController
+	{
+		// data members
+		protected _DTE		devenv = null;
+		protected Array		projectsCppCmds = null;
+
+		protected InvCommandController()
+		{
+		}
+
+		public InvCommandController(_DTE devenvObj)
+		{
+			devenv = devenvObj;
+		}
+
+		// implementation -------------------------------------------
+		public bool Exec(object varIn, object varOut)
+		{
+			Array	activeProjects = (Array)devenv.ActiveSolutionProjects;
+			// Slot ii holds the result for project ii; slots for projects that are not C++ stay
+			// null, and the dialog receives the whole array.
+			projectsCppCmds = Array.CreateInstance(typeof(InvCommandsBase), activeProjects.Length);
+			for (int ii = activeProjects.GetLowerBound(0);
+					 ii <= activeProjects.GetUpperBound(0);
+					 ii ++)
+			{
+				Project project = (Project)activeProjects.GetValue(ii);
+				switch (project.Kind)
+				{
+					// The three GUIDs are the project kind identifiers for C++, VB and C#
+					// projects.
+					case "{8BC9CEB8-8B4A-11D0-8D11-00A0C91BC942}"	// project is C++
+						: projectsCppCmds.SetValue(DispatchCpp(project), ii); break;
+					case "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}"	// project is VB
+						: break;
+					case "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}"	// project is C#
+						: break;
+				}
+			}
+
+			// start dialog
+			InvCmdsDlg dlg = new InvCmdsDlg(devenv, ref projectsCppCmds);
+			dlg.ShowDialog();
+			return true;
+		}
+
+		protected object DispatchCpp(Project project)
+		{
+			foreach (CodeElement ce in project.CodeModel.CodeElements)
+			{
+				if (ce.Kind == vsCMElement.vsCMElementClass)
+				{
+					VCCodeElement	vce = (VCCodeElement)ce;
+					VCCodeClass		vcc = (VCCodeClass)vce;
+					foreach (CodeElement b in vcc.Bases)
+					{
+						// A class deriving from CApplicationAddInServerImpl marks the newer add-in
+						// style, so the older style is never tried.
+						if (b.Name == "CApplicationAddInServerImpl")
+						{
+							InvVC7Cmds	invVC7Cmds = new InvVC7Cmds(devenv, project);
+							invVC7Cmds.ReadCommands();
+							return invVC7Cmds;
+						}
+					}
+				}
+			}
+				// assume VC6 add-in
+			ProjectItem item = project.ProjectItems.Item(project.Name + ".cpp");
+			// A missing main file puts the boxed false into the array, whereas an unrecognised
+			// file gives null.
+			if (item == null)
+				return false;
+			VCFileCodeModel cm7 = (VCFileCodeModel)item.FileCodeModel;
+			EditPoint ep = cm7.StartPoint.CreateEditPoint(); 
+			EditPoint endPoint = cm7.EndPoint.CreateEditPoint();
+			// use VC6 methods to handle the file
+			string	addInServerName = InvVC6Cmds.GetVC6AddInServerName(project);
+			TextRanges tr = null;
+			// Only a file holding the command map marker for this add-in server counts as an
+			// older-style add-in.
+			if(ep.FindPattern("//{{AFX_INV_CMDS_MAP(C" + addInServerName + ")", 4, ref endPoint, ref tr))
+			{
+				InvVC6Cmds	invVC6Proj = new InvVC6Cmds(devenv, project);
+				invVC6Proj.ReadCommands();
+				return invVC6Proj;
+			}
+			return null;
+			}
+		}
+	}
