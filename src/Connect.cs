@@ -95,7 +95,7 @@ namespace InvAddInWiz7
 				// delete existing CommandBars to remove any left over from an uncontrolled program close,
 				// which needs to do this because it's Add-In custom commandbars also remain after close
 				EnvDTE.Commands cmds = mApplicationObject.Commands;
-				Microsoft.Office.Core._CommandBars cmdBars = mApplicationObject.CommandBars;
+				Microsoft.VisualStudio.CommandBars._CommandBars cmdBars = (Microsoft.VisualStudio.CommandBars._CommandBars)mApplicationObject.CommandBars;
 
 				try
 				{
@@ -104,7 +104,7 @@ namespace InvAddInWiz7
 					IEnumerator cbs = cmdBars.GetEnumerator();
 					while ( cbs.MoveNext() == true)
 					{
-						Microsoft.Office.Core.CommandBar CmdBar = (Microsoft.Office.Core.CommandBar)cbs.Current;
+						Microsoft.VisualStudio.CommandBars.CommandBar CmdBar = (Microsoft.VisualStudio.CommandBars.CommandBar)cbs.Current;
 						if (CmdBar.Name == "Inventor AddIn")
 						{
 							cmds.RemoveCommandBar( CmdBar );
@@ -115,13 +115,13 @@ namespace InvAddInWiz7
 
 				try
 				{	// create a new command menu between the Tools & Window
-					Microsoft.Office.Core.CommandBar oTool = cmdBars["Tools"];
+					Microsoft.VisualStudio.CommandBars.CommandBar oTool = cmdBars["Tools"];
 
-                    Microsoft.Office.Core.CommandBar cmdPopup =  null;
+                    Microsoft.VisualStudio.CommandBars.CommandBar cmdPopup =  null;
                     // The temporary toolbar is created unprotected so users can customize it.
                     // cmdPopup stays null, so each command goes only onto this bar.
-                    Microsoft.Office.Core.CommandBar cmdbaraddin = (Microsoft.Office.Core.CommandBar)mApplicationObject.Commands.AddCommandBar( "Inventor AddIn", vsCommandBarType.vsCommandBarTypeToolbar, null, 0 );
-                    cmdbaraddin.Protection = Microsoft.Office.Core.MsoBarProtection.msoBarNoProtection;
+                    Microsoft.VisualStudio.CommandBars.CommandBar cmdbaraddin = (Microsoft.VisualStudio.CommandBars.CommandBar)mApplicationObject.Commands.AddCommandBar( "Inventor AddIn", vsCommandBarType.vsCommandBarTypeToolbar, null, 0 );
+                    cmdbaraddin.Protection = Microsoft.VisualStudio.CommandBars.MsoBarProtection.msoBarNoProtection;
 
 					// The numbers are bitmap ids for the command icons, and the command names must
 					// match the "InvAddInWiz7.Connect." strings checked in QueryStatus and Exec.
@@ -273,9 +273,10 @@ namespace InvAddInWiz7
 			handled = false;
 			if( executeOption == vsCommandExecOption.vsCommandExecOptionDoDefault )
 			{
-				// This command leaves handled false so the host processes it itself.
-				if( commandName == "InvAddInWiz7.Connect.InvCmds" ) // handled automatically, order != 0
+				if( commandName == "InvAddInWiz7.Connect.InvCmds" )
 				{
+					handled = true;
+					new InvCommandController( mApplicationObject ).Exec( varIn, varOut );
                     return;
 				}
 
@@ -286,10 +287,11 @@ namespace InvAddInWiz7
                     return;
 				}
 
-				// This command is reported as handled but does nothing.
+				// Opens the API help file that the settings name.
 				if( commandName == "InvAddInWiz7.Connect.InvHelp" )
 				{
 					handled = true;
+					HtmlHelp( mApplicationObject.MainWindow.HWnd, Settings.Get( "ApiHelpFile", "" ), HH_DISPLAY_TOPIC, 0 );
 					return;
 				}
 
@@ -332,7 +334,7 @@ namespace InvAddInWiz7
             d.Show();   // so it has a window to parent it
 
             // find the parent to use the above window to act as parent
-            d.Parent = Control.FromHandle(new IntPtr(mApplicationObject.MainWindow.HWnd));
+            d.Parent = Control.FromHandle(mApplicationObject.MainWindow.HWnd);
             d.BringToFront();
         }
 

@@ -46,9 +46,36 @@ namespace InvAddInWiz7
 			}
 
 			// start dialog
-			InvCmdsDlg dlg = new InvCmdsDlg(devenv, ref projectsCppCmds);
-			dlg.ShowDialog();
+			InvVC6CmdsDlg dlg = new InvVC6CmdsDlg(devenv, ref projectsCppCmds);
+			if (dlg.ShowDialog() == DialogResult.OK)
+			{
+				foreach (InvCommandsBase cmds in projectsCppCmds)
+				{
+					if (cmds != null)
+						cmds.WriteCommands();
+				}
+				if (dlg.cmdDblClick != null)
+					ShowCommandHandler(dlg.cmdDblClick);
+			}
 			return true;
+		}
+
+		/// <summary>
+		/// Shows the command's handler C&lt;addin&gt;::&lt;name&gt;Cmd of &lt;addin&gt;.cpp in the
+		/// IDE's editor, the caret on it.
+		/// </summary>
+		protected void ShowCommandHandler(InvVC6CmdDefinition cmd)
+		{
+			ProjectItem item = cmd.defsRef.project.ProjectItems.Item(cmd.defsRef.addinName + ".cpp");
+			VCFileCodeModel cm7 = (VCFileCodeModel)item.FileCodeModel;
+			EditPoint ep = cm7.StartPoint.CreateEditPoint();
+			EditPoint endPoint = cm7.EndPoint.CreateEditPoint();
+			TextRanges tr = null;
+			if (ep.FindPattern("C" + cmd.defsRef.addinName + "::" + cmd.name + "Cmd", 4, ref endPoint, ref tr))
+			{
+				item.Open(Constants.vsViewKindCode).Activate();
+				((TextSelection)devenv.ActiveDocument.Selection).MoveToAbsoluteOffset(ep.AbsoluteCharOffset, false);
+			}
 		}
 
 		protected object DispatchCpp(Project project)
@@ -74,10 +101,9 @@ namespace InvAddInWiz7
 			}
 				// assume VC6 add-in
 			ProjectItem item = project.ProjectItems.Item(project.Name + ".cpp");
-			// A missing main file puts the boxed false into the array, whereas an unrecognised
-			// file gives null.
+			// A project without its main file is no add-in.
 			if (item == null)
-				return false;
+				return null;
 			VCFileCodeModel cm7 = (VCFileCodeModel)item.FileCodeModel;
 			EditPoint ep = cm7.StartPoint.CreateEditPoint(); 
 			EditPoint endPoint = cm7.EndPoint.CreateEditPoint();

@@ -2,7 +2,6 @@ using System;
 using EnvDTE;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.VCCodeModel;
-using MSProjectUtils;
 
 namespace InvAddInWiz7
 {

@@ -1,5 +1,4 @@
 using System;
-using MSProjectUtils;
 using EnvDTE;
 
 namespace InvAddInWiz7

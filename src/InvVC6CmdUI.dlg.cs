@@ -180,6 +180,7 @@ namespace InvAddInWiz7
 			this.CommandList.TabIndex = 11;
 			this.toolTip.SetToolTip(this.CommandList, "Right-click for options/Dbl-click to jump to code");
 			this.CommandList.View = System.Windows.Forms.View.Details;
+			this.CommandList.DoubleClick += new System.EventHandler(this.CommandList_DoubleClick);
 			this.name.Text = "Name";
 			this.name.Width = 85;
 			this.displayName.Text = "Display Name";
@@ -330,8 +331,9 @@ namespace InvAddInWiz7
 			ListViewItem item = CommandList.SelectedItems[0];
 			InvVC6CmdDefinition orgCmd = (InvVC6CmdDefinition)item.Tag;
 			InvVC6CmdDefinition cmd = new InvVC6CmdDefinition(ref orgCmd);
-			// The copy always uses the new mechanism, whatever the original's type.
+			// The copy always uses the new mechanism, whatever the original's type, and is new.
 			cmd.defType = 8;
+			cmd.cmdState = InvVC6CmdDefinition.CommandState.New;
 
 			// The suffix starts at 0, so duplicating "Cmd" gives "Cmd0", then "Cmd1".
 			int i = 0;
@@ -387,6 +389,7 @@ namespace InvAddInWiz7
 				item.BackColor = Color.White;
 				InvVC6CmdDefinition cmd = (InvVC6CmdDefinition)item.Tag;
 				cmd.defType = 8;
+				cmd.cmdState |= InvVC6CmdDefinition.CommandState.Modified;
 			}
 		}
 		
@@ -476,9 +479,9 @@ namespace InvAddInWiz7
 			IEnumerator lstprojectsDefs = projectsDefs.GetEnumerator();
 			while(lstprojectsDefs.MoveNext())
 			{
-				if (lstprojectsDefs.Current != null)
+				if (lstprojectsDefs.Current is InvVC6Cmds)
 				{
-					InvVC6CmdDefs defs = (InvVC6CmdDefs)lstprojectsDefs.Current;
+					InvVC6CmdDefs defs = ((InvVC6Cmds)lstprojectsDefs.Current).projectDefs;
 					if (defs.projectName == (string)projectList.Items[projectList.SelectedIndex])
 					{
 						return defs;
@@ -492,9 +495,9 @@ namespace InvAddInWiz7
 			IEnumerator lstprojectsDefs = projectsDefs.GetEnumerator();
 			while(lstprojectsDefs.MoveNext())
 			{
-				if (lstprojectsDefs.Current != null)
+				if (lstprojectsDefs.Current is InvVC6Cmds)
 				{
-					InvVC6CmdDefs defs = (InvVC6CmdDefs)lstprojectsDefs.Current;
+					InvVC6CmdDefs defs = ((InvVC6Cmds)lstprojectsDefs.Current).projectDefs;
 					projectList.Items.Add(defs.projectName);
 				}
 			}

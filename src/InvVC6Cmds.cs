@@ -3,7 +3,6 @@ using System.IO;
 using EnvDTE;
 using System.Windows.Forms;
 using Microsoft.VisualStudio.VCCodeModel;
-using MSProjectUtils;
 
 namespace InvAddInWiz7
 {
@@ -13,7 +12,7 @@ namespace InvAddInWiz7
 	/// </summary>
 	public class InvVC6Cmds : InvCommandsBase
 	{
-		protected InvVC6CmdDefs		projectDefs;
+		public InvVC6CmdDefs		projectDefs;
 		
 		protected InvVC6Cmds():base()
 		{}
@@ -39,6 +38,15 @@ namespace InvAddInWiz7
 			// Returns false without creating definitions when the server source file is not in the
 			// project.
 			return projectDefs.LoadDefinitions( serverPi );
+		}
+		/// <summary>
+		/// Rewrites the add-in's server source and header from the definitions when any changed.
+		/// </summary>
+		public override bool WriteCommands()
+		{
+			if( projectDefs.IsDirty() )
+				projectDefs.ImplementDefinitions( project.ProjectItems.Item( projectDefs.addinName + ".cpp" ), projectDefs.addinName );
+			return true;
 		}
 		/// <summary>
 		/// Looks first for a WIZARDS_ADDINNAME assignment in the project's main .cpp file, then in

@@ -13,7 +13,7 @@ namespace InvAddInWiz7.WebDownload
 	/// </summary>
 	public class WebDownload
 	{
-		private const int BUFFER_SIZE = 1024;
+		internal const int BUFFER_SIZE = 1024;
 		public ManualResetEvent allDone = new ManualResetEvent( false );
 
         public byte[] Download( String url, DownloadProgressHandler progressCB )
@@ -31,9 +31,10 @@ namespace InvAddInWiz7.WebDownload
 
             webRequest.BeginGetResponse( new AsyncCallback( ResponseCallback ), downloadInfo );
 
-            // Exceptions thrown inside the callbacks never set allDone, so a failing request or
-            // read leaves this wait blocked.
-            allDone.WaitOne();  // thread blocks until download is complete or aborted
+            allDone.WaitOne();  // thread blocks until download is complete, failed or aborted
+
+            if( downloadInfo.error != null )
+                throw new WebException( downloadInfo.error.Message, downloadInfo.error );
 
             if( downloadInfo.aborted )
                 return null;    // the caller wanted to cancel the download
@@ -62,7 +63,8 @@ namespace InvAddInWiz7.WebDownload
 		private void ResponseCallback( IAsyncResult ar )
 		{
             DownloadInfo downloadInfo = (DownloadInfo)ar.AsyncState;
-
+          try
+          {
             WebRequest webRequest = downloadInfo.Request;
             WebResponse resp = webRequest.EndGetResponse( ar );
 
@@ -90,14 +92,19 @@ namespace InvAddInWiz7.WebDownload
             Stream responseStream = resp.GetResponseStream();
 			downloadInfo.ResponseStream = responseStream;
 			responseStream.BeginRead( downloadInfo.BufferRead, 0, BUFFER_SIZE, new AsyncCallback( ReadCallBack ), downloadInfo );
-            
+          }
+          catch( Exception e )
+          {
+            Fail( downloadInfo, e );
+          }
             return;
 		}//ResponseCallback
 
 		private void ReadCallBack( IAsyncResult asyncResult )
 		{
             DownloadInfo downloadInfo = (DownloadInfo)asyncResult.AsyncState;
-
+          try
+          {
             Stream responseStream = downloadInfo.ResponseStream;
 			int read = responseStream.EndRead( asyncResult );
 
@@ -135,7 +142,19 @@ namespace InvAddInWiz7.WebDownload
             // no more bytes received, clean up and return
 			responseStream.Close();
             allDone.Set();
+          }
+          catch( Exception e )
+          {
+            Fail( downloadInfo, e );
+          }
 		}//readCallback
+
+        // a callback that throws keeps the error for Download and unblocks it
+        private void Fail( DownloadInfo downloadInfo, Exception e )
+        {
+            downloadInfo.error = e;
+            allDone.Set();
+        }
 
         // grow the fast buffer as data arrives so it always holds the received bytes
         private static void EnsureFastCapacity( DownloadInfo downloadInfo, int required )
