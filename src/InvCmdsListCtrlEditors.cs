@@ -33,6 +33,14 @@ namespace InvAddInWiz7
 	/// </summary>
 	public class InvCmdsTextBoxCtrl : TextBox
 	{
+		protected override void OnVisibleChanged (EventArgs e)
+		{
+			base.OnVisibleChanged (e) ;
+			// a new window comes in front of the windows the list itself may hold
+			if (this.Visible)
+				this.RecreateHandle () ;
+		}
+
 		protected override void OnKeyDown (KeyEventArgs e)
 		{
 			if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
@@ -64,6 +72,14 @@ namespace InvAddInWiz7
 			this.listbox.combo = this ;
 		}
 
+		protected override void OnVisibleChanged (EventArgs e)
+		{
+			base.OnVisibleChanged (e) ;
+			// a new window comes in front of the windows the list itself may hold
+			if (this.Visible)
+				this.RecreateHandle () ;
+		}
+
 		protected override void OnGotFocus (EventArgs e)
 		{
 			base.OnGotFocus (e) ;
@@ -79,7 +95,6 @@ namespace InvAddInWiz7
 				rc.Y = Math.Max (0, this.Top - rc.Height) ;
 			this.listbox.Bounds = rc ;
 			this.listbox.Show () ;
-			this.listbox.BringToFront () ;
 			this.listbox.Focus () ;
 		}
 
@@ -99,6 +114,13 @@ namespace InvAddInWiz7
 	public class InvCmdsComboListBoxCtrl : ListBox
 	{
 		public InvCmdsComboCtrl combo ;
+
+		protected override void OnVisibleChanged (EventArgs e)
+		{
+			base.OnVisibleChanged (e) ;
+			if (this.Visible)
+				this.RecreateHandle () ;
+		}
 
 		protected override void OnMouseUp (MouseEventArgs e)
 		{
@@ -133,6 +155,14 @@ namespace InvAddInWiz7
 		public InvCmdsCheckListBoxCtrl ()
 		{
 			this.CheckOnClick = true ;
+		}
+
+		protected override void OnVisibleChanged (EventArgs e)
+		{
+			base.OnVisibleChanged (e) ;
+			// a new window comes in front of the windows the list itself may hold
+			if (this.Visible)
+				this.RecreateHandle () ;
 		}
 
 		/// <summary>

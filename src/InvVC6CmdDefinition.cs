@@ -220,7 +220,7 @@ namespace InvAddInWiz7
 				case 10:
 					cppStr += "	CREATE_INV8_COMMAND(" + defsRef.project.Name + ", " + this.name + ", " + id.ToString() 
 						+ ", L\"" + this.displayName + "\", " + this.bEnabled.ToString().ToLower()
-						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\")\n";
+						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\", " + this.hIcon + ", " + this.cmdType + ")\n";
 					break;
 				case 13:
 					cppStr += "	CREATE_INV9_COMMAND(" + defsRef.project.Name + ", " + this.name + ", " + id.ToString() 

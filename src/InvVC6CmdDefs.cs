@@ -231,7 +231,7 @@ namespace InvAddInWiz7
 			int			cmdID = 1 ;
 			while (commands.MoveNext ()) {
 				InvVC6CmdDefinition _cmd = (InvVC6CmdDefinition) commands.Current ;
-				if (_cmd.cmdState != InvVC6CmdDefinition.CommandState.Deleted) 
+				if ((_cmd.cmdState & InvVC6CmdDefinition.CommandState.Deleted) != InvVC6CmdDefinition.CommandState.Deleted) 
 				{
 					cmdMapDecl += _cmd.DeclareCommand () ;
 					cmdMap += _cmd.ImplementCommandMap (cmdID) ;
@@ -239,7 +239,7 @@ namespace InvAddInWiz7
 					cmdDelDecl += _cmd.ImplementCommandDel () ;
 					// Only new commands get a stub handler returning S_OK; existing handlers are
 					// never touched.
-					if (_cmd.cmdState == InvVC6CmdDefinition.CommandState.New) 
+					if ((_cmd.cmdState & InvVC6CmdDefinition.CommandState.New) == InvVC6CmdDefinition.CommandState.New) 
 					{
 						commandHandlersCode += "\n//-------------------------------------------------------------------------\n" ;
 						commandHandlersCode += "HRESULT C" + addinName + "::" + _cmd.name + "Cmd ()\n{\n\treturn (S_OK) ;\n}\n\n" ;

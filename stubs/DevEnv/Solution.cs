@@ -132,7 +132,7 @@ namespace DevEnv
 	/// </summary>
 	public class CodeModel
 	{
-		public readonly Parts Classes = new Parts();
+		public Parts Classes { get; } = new Parts();
 
 		public Parts CodeElements { get { return Classes; } }
 
