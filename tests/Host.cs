@@ -65,24 +65,37 @@ namespace InvAddInWiz7.Tests
 
 		/// <summary>
 		/// Runs start, which may show modal forms, and runs each step on the newest open form
-		/// once a form of the step's type name is the newest.
+		/// once a form of the step's type name is the newest. A form that no step takes is
+		/// closed after a while, so that a failing run ends.
 		/// </summary>
 		public static void Drive( Action start, params (string form, Action<Form> act)[] steps )
 		{
 			int next = 0;
 			Exception failure = null;
+			DateTime stepped = DateTime.Now;
 			Timer timer = new Timer { Interval = 50 };
 			timer.Tick += delegate
 			{
 				Form top = Application.OpenForms.Cast<Form>().LastOrDefault();
 				if( next >= steps.Length || top == null || top.GetType().Name != steps[next].form )
 					return;
+				stepped = DateTime.Now;
 				try { steps[next++].act( top ); }
 				catch( Exception e ) { failure = failure ?? e; top.Close(); }
 			};
+			// the timer does not tick while a step waits for a modal form
+			System.Threading.Timer watchdog = new System.Threading.Timer( state =>
+			{
+				Form top = Application.OpenForms.Cast<Form>().LastOrDefault();
+				if( top == null || !top.Modal || DateTime.Now < stepped.AddSeconds( 15 ) )
+					return;
+				failure = failure ?? new TimeoutException( "No step takes " + top.GetType().Name );
+				stepped = DateTime.Now;
+				top.BeginInvoke( (Action)top.Close );
+			}, null, 1000, 1000 );
 			timer.Start();
 			try { start(); }
-			finally { timer.Dispose(); }
+			finally { timer.Dispose(); watchdog.Dispose(); }
 			if( failure != null )
 				throw failure;
 			Assert.Equal( steps.Length, next );
