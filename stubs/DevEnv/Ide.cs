@@ -225,7 +225,6 @@ namespace DevEnv
 		}
 
 		public IntPtr HWnd { get { return IntPtr.Zero; } }
-		public bool Visible { get; set; }
 
 		public void Activate()
 		{

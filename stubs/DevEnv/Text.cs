@@ -51,7 +51,6 @@ namespace DevEnv
 		}
 
 		public int AbsoluteCharOffset { get; private set; }
-		public int Line { get { return file.LineOf( AbsoluteCharOffset ); } }
 
 		public Point CreateEditPoint()
 		{
