@@ -135,8 +135,8 @@ namespace InvAddInWiz7
 			this.cmdType	 = txtRgs.Item(10).StartPoint.GetText(txtRgs.Item(10).EndPoint);
 		}
 		/// <summary>
-		/// Expects 13 ranges; builds on the Inv8 parser and adds display type and internal name
-		/// from 11 and 12.
+		/// Expects 13 ranges; builds on the Inv8 parser and adds display type, internal name and
+		/// client id from 11, 12 and 13.
 		/// </summary>
 		public void ParseCreateInv9Command( TextRanges txtRgs )
 		{
@@ -144,6 +144,7 @@ namespace InvAddInWiz7
 
 			this.cmdDisplayType	 = txtRgs.Item(11).StartPoint.GetText(txtRgs.Item(11).EndPoint);
 			this.internalName	 = txtRgs.Item(12).StartPoint.GetText(txtRgs.Item(12).EndPoint);
+			this.clientID		 = txtRgs.Item(13).StartPoint.GetText(txtRgs.Item(13).EndPoint);
 		}
 		/// <summary>
 		/// Types 5 and 9 declare a plain Command pointer; 8, 10 and 13 also declare a handler
@@ -225,7 +226,8 @@ namespace InvAddInWiz7
 				case 13:
 					cppStr += "	CREATE_INV9_COMMAND(" + defsRef.project.Name + ", " + this.name + ", " + id.ToString() 
 						+ ", L\"" + this.displayName + "\", " + this.bEnabled.ToString().ToLower()
-						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\")\n";
+						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\", " + this.hIcon + ", " + this.cmdType
+						+ ", " + this.cmdDisplayType + ", L\"" + this.internalName + "\", " + this.clientID + ")\n";
 					break;
 			}
 

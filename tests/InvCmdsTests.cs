@@ -189,13 +189,13 @@ namespace InvAddInWiz7.Tests
 				"Fillet|Fillet Edges|True|True|True|Fillet|Fillets the selected edges|",
 				"Chamfer|Chamfer Edges|True|True|False|Chamfer|Chamfers the selected edges|" },
 				read.Select( c => string.Join( "|", c.name, c.displayName, c.bInTools, c.bVisible, c.bEnabled, c.tooltipSt, c.desc, c.varObj ) ) );
-			Assert.Equal( "IDB_CHAMFER|HelpChamfer|PreChamfer|9", string.Join( "|", read[4].hIcon, read[4].cmdType, read[4].cmdDisplayType, read[4].internalName ) );
+			Assert.Equal( "IDB_CHAMFER|HelpChamfer|PreChamfer|9|Version9", string.Join( "|", read[4].hIcon, read[4].cmdType, read[4].cmdDisplayType, read[4].internalName, read[4].clientID ) );
 
 			Assert.Equal( "\tCREATE_INV_COMMAND(L\"DrawBox\", 1, true, m_DrawBoxCmd, true, true, L\"Draw a box\", L\"Draws a box on the sketch\")\n", read[0].ImplementCommandInit( 1 ) );
 			Assert.Equal( "\tCREATE_INV_COMMAND_SHORT(L\"Measure\", 2, false, m_MeasureCmd)\n", read[1].ImplementCommandInit( 2 ) );
 			Assert.Equal( "\tCREATE_INV6_COMMAND(SampleAddIn, Extrude, 3, L\"Extrude Profile\", true, L\"Extrude\", L\"Extrudes the selected profile\")\n", read[2].ImplementCommandInit( 3 ) );
 			Assert.Equal( "\tCREATE_INV8_COMMAND(SampleAddIn, Fillet, 4, L\"Fillet Edges\", true, L\"Fillet\", L\"Fillets the selected edges\", IDB_FILLET, HelpFillet)\n", read[3].ImplementCommandInit( 4 ) );
-			Assert.StartsWith( "\tCREATE_INV9_COMMAND(SampleAddIn, Chamfer, 5, L\"Chamfer Edges\", false,", read[4].ImplementCommandInit( 5 ) );
+			Assert.Equal( "\tCREATE_INV9_COMMAND(SampleAddIn, Chamfer, 5, L\"Chamfer Edges\", false, L\"Chamfer\", L\"Chamfers the selected edges\", IDB_CHAMFER, HelpChamfer, PreChamfer, L\"9\", Version9)\n", read[4].ImplementCommandInit( 5 ) );
 			Assert.Equal( new[] { "\tDELETE_INV_COMMAND(m_DrawBoxCmd)\n", "\tDELETE_INV_COMMAND(m_MeasureCmd)\n", "\tDELETE_INV6_COMMAND(Extrude)\n",
 				"\tDELETE_INV8_COMMAND(Fillet)\n", "\tDELETE_INV9_COMMAND(Chamfer)\n" }, read.Select( c => c.ImplementCommandDel() ) );
 		}
