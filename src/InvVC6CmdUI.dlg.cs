@@ -236,9 +236,9 @@ namespace InvAddInWiz7
 			{
 				item.BackColor = Color.FromArgb(224,224,224);
 			}
-			// This check runs after the deleted check, so an old-style row shows peach even when
-			// it is marked deleted.
-			if (cmd.defType != 8)
+			// A deleted row stays gray, so SaveDataFromControl keeps its Deleted flag; only an
+			// old-style row that is not deleted shows peach.
+			else if (cmd.defType != 8)
 			{
 				item.BackColor = Color.FromArgb(253,202,175);
 			}
@@ -365,7 +365,8 @@ namespace InvAddInWiz7
 				}
 				else
 				{
-					item.BackColor = Color.White;
+					// Undelete gives an old-style row its peach back.
+					item.BackColor = (((InvVC6CmdDefinition)item.Tag).defType != 8) ? Color.FromArgb(253,202,175) : Color.White;
 				}
 
 			}

@@ -84,6 +84,30 @@ namespace InvAddInWiz7.Tests
 		}
 
 		[Fact]
+		public void ADeletedOldStyleCommandStaysDeletedAcrossAProjectSwitch()
+		{
+			string other = Path.Combine( folder, "SecondAddIn" );
+			Directory.CreateDirectory( other );
+			foreach( string ext in new[] { ".cpp", ".h" } )
+				File.WriteAllText( Path.Combine( other, "SecondAddIn" + ext ), File.ReadAllText( Path.Combine( folder, "SampleAddIn", "SampleAddIn" + ext ) ).Replace( "SampleAddIn", "SecondAddIn" ) );
+			Run( ( Dialog, dlg =>
+			{
+				Select( dlg, "Fillet" );
+				Menu( dlg, "mnuItemDel" );
+				ComboBox projects = Host.Field<ComboBox>( dlg, "projectList" );
+				foreach( int project in new[] { 1, 0 } )  // SecondAddIn, then SampleAddIn again
+				{
+					projects.SelectedIndex = project;
+					Host.Call( dlg, "projectList_SelectionChangeCommitted", projects, EventArgs.Empty );
+				}
+				Assert.Equal( System.Drawing.Color.FromArgb( 224, 224, 224 ), Select( dlg, "Fillet" ).BackColor );
+				Ok( dlg );
+			} ),
+			( Box, box => box.Close() ) );  // the deleted command's handler is left in the code
+			Assert.DoesNotContain( "DELETE_INV8_COMMAND(Fillet)", Cpp );
+		}
+
+		[Fact]
 		public void CancelWritesNothing()
 		{
 			string cpp = Cpp, header = Header;
