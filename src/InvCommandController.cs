@@ -115,8 +115,9 @@ namespace InvAddInWiz7
 			if(ep.FindPattern("//{{AFX_INV_CMDS_MAP(C" + addInServerName + ")", 4, ref endPoint, ref tr))
 			{
 				InvVC6Cmds	invVC6Proj = new InvVC6Cmds(devenv, project);
-				invVC6Proj.ReadCommands();
-				return invVC6Proj;
+				// A project whose server source or its sections are missing is no add-in either.
+				if (invVC6Proj.ReadCommands())
+					return invVC6Proj;
 			}
 			return null;
 			}

@@ -53,9 +53,11 @@ namespace InvAddInWiz7.Tests
 		[Fact]
 		public void ListsEditsAndWritesBackTheCommands()
 		{
-			// a C++ project without its main file is passed over, and so is the VC7-style one
+			// a C++ project without its main file or its server source is passed over, and so is the VC7-style one
 			Directory.CreateDirectory( Path.Combine( folder, "HeaderOnly" ) );
 			File.WriteAllText( Path.Combine( folder, "HeaderOnly", "HeaderOnly.h" ), "class CHeaderOnly\n{\n} ;\n" );
+			Directory.CreateDirectory( Path.Combine( folder, "NoServer" ) );
+			File.WriteAllText( Path.Combine( folder, "NoServer", "NoServer.cpp" ), "// WIZARDS_ADDINNAME = Gone\n//{{AFX_INV_CMDS_MAP(CGone)\n" );
 			Run( ( Dialog, dlg =>
 			{
 				Assert.Equal( new[] { "Chamfer", "DrawBox", "Extrude", "Fillet", "Measure" }, Names( dlg ) );
