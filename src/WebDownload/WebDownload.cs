@@ -149,10 +149,14 @@ namespace InvAddInWiz7.WebDownload
           }
 		}//readCallback
 
-        // a callback that throws keeps the error for Download and unblocks it
+        // a callback that throws keeps the error for Download, closes the response and unblocks it
         private void Fail( DownloadInfo downloadInfo, Exception e )
         {
             downloadInfo.error = e;
+            if( downloadInfo.ResponseStream != null )
+                downloadInfo.ResponseStream.Close();
+            else if( e is WebException && ((WebException)e).Response != null )
+                ((WebException)e).Response.Close();
             allDone.Set();
         }
 
