@@ -81,19 +81,19 @@ namespace InvAddInWiz7
 				// Removes the last 7 characters of the project's full path before appending
 				// ".prj".
 				prjFullFname = prjFullFname.Substring( 0, prjFullFname.Length - 7 );
-				StreamReader sr = File.OpenText( prjFullFname + ".prj" );
-
-				while( sr.Peek() > -1 )
+				using( StreamReader sr = File.OpenText( prjFullFname + ".prj" ) )
 				{
-					string prjLine = sr.ReadLine();
-					// Requires more than 11 characters, so a name of one character after
-					// "ADDINNAME=" is not accepted.
-					if( prjLine.Length > 11 && prjLine.Substring( 0, 10 ) == "ADDINNAME=" )
+					while( sr.Peek() > -1 )
 					{
-						return prjLine.Substring(10).Trim();
+						string prjLine = sr.ReadLine();
+						// Requires more than 11 characters, so a name of one character after
+						// "ADDINNAME=" is not accepted.
+						if( prjLine.Length > 11 && prjLine.Substring( 0, 10 ) == "ADDINNAME=" )
+						{
+							return prjLine.Substring(10).Trim();
+						}
 					}
 				}
-				sr.Close();
 			}
 			catch
 			{}
