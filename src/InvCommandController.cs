@@ -71,7 +71,7 @@ namespace InvAddInWiz7
 			EditPoint ep = cm7.StartPoint.CreateEditPoint();
 			EditPoint endPoint = cm7.EndPoint.CreateEditPoint();
 			TextRanges tr = null;
-			if (ep.FindPattern("C" + cmd.defsRef.addinName + "::" + cmd.name + "Cmd", 4, ref endPoint, ref tr))
+			if (ep.FindPattern("C" + cmd.defsRef.addinName + "::" + cmd.name + "Cmd", (int)vsFindOptions.vsFindOptionsMatchCase, ref endPoint, ref tr))
 			{
 				item.Open(Constants.vsViewKindCode).Activate();
 				((TextSelection)devenv.ActiveDocument.Selection).MoveToAbsoluteOffset(ep.AbsoluteCharOffset, false);
@@ -112,7 +112,7 @@ namespace InvAddInWiz7
 			TextRanges tr = null;
 			// Only a file holding the command map marker for this add-in server counts as an
 			// older-style add-in.
-			if(ep.FindPattern("//{{AFX_INV_CMDS_MAP(C" + addInServerName + ")", 4, ref endPoint, ref tr))
+			if(ep.FindPattern("//{{AFX_INV_CMDS_MAP(C" + addInServerName + ")", (int)vsFindOptions.vsFindOptionsMatchCase, ref endPoint, ref tr))
 			{
 				InvVC6Cmds	invVC6Proj = new InvVC6Cmds(devenv, project);
 				// A project whose server source or its sections are missing is no add-in either.

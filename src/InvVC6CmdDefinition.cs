@@ -47,7 +47,7 @@ namespace InvAddInWiz7
 			this.defsRef = defs;
 			// Defaults to 8, the CREATE_INV6_COMMAND form, until a Parse method overwrites it with
 			// the matched range count.
-			this.defType = 8;
+			this.defType = InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems;
 			this.name = this.varObj = this.tooltipSt = this.desc = this.displayName = this.hIcon = "";
 			this.cmdType = this.cmdDisplayType = this.internalName = this.clientID = "";
 			this.bInTools = this.bVisible = this.bEnabled = true;
@@ -156,18 +156,18 @@ namespace InvAddInWiz7
 	
 			switch( this.defType )
 			{
-				case 5:
-				case 9:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_SHORT_subitems:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_subitems:
 					cppStr += "	CComPtr<Command> m_" + this.name + "Cmd ;\n";
 					cppStr += "	HRESULT " + this.name + "Cmd () ;\n";
 					break;
-				case 8:
-				case 10:
+				case InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems:
+				case InvVC6CmdDefs.CREATE_INV8_COMMAND_subitems:
 					cppStr += "	CComObject<C" + defsRef.project.Name + "CommandHandler> *m_" + this.name + "Hdlr ;\n";
 					cppStr += "	CComPtr<ButtonDefinitionHandlerObject> m_" + this.name + "Cmd ;\n";
 					cppStr += "	HRESULT " + this.name + "Cmd () ;\n";
 					break;
-				case 13:
+				case InvVC6CmdDefs.CREATE_INV9_COMMAND_subitems:
 					cppStr += "	CComObject<C" + defsRef.project.Name + "CommandHandler> *m_" + this.name + "Hdlr ;\n";
 					cppStr += "	CComPtr<ButtonDefinitionObject> m_" + this.name + "Cmd ;\n";
 					cppStr += "	HRESULT " + this.name + "Cmd () ;\n";
@@ -181,11 +181,11 @@ namespace InvAddInWiz7
 			string cppStr = "";
 			switch( this.defType )
 			{
-				case 5:
-				case 8:
-				case 9:
-				case 10:
-				case 13:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_SHORT_subitems:
+				case InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_subitems:
+				case InvVC6CmdDefs.CREATE_INV8_COMMAND_subitems:
+				case InvVC6CmdDefs.CREATE_INV9_COMMAND_subitems:
 				{
 					// bTransaction is lowered so the macro gets C++ "true"/"false" rather than
 					// .NET "True"/"False".
@@ -201,29 +201,29 @@ namespace InvAddInWiz7
 			string cppStr = "";
 			switch( this.defType )
 			{
-				case 5:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_SHORT_subitems:
 
 					// Tooltip and description are inserted between quotes as read, so the captured
 					// text is written back unchanged.
 					cppStr += "	CREATE_INV_COMMAND_SHORT(L\"" + name + "\", " + id.ToString() 
 						+ ", " + this.bInTools.ToString().ToLower() + ", m_" + this.name + "Cmd)\n";
 					break;
-				case 9:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_subitems:
 					cppStr += "	CREATE_INV_COMMAND(L\"" + name + "\", " + id.ToString() + ", " + this.bInTools.ToString().ToLower()
 						+ ", m_" + name + "Cmd, " + this.bVisible.ToString().ToLower() + ", " + this.bEnabled.ToString().ToLower()
 						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\")\n";
 					break;
-				case 8:
+				case InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems:
 					cppStr += "	CREATE_INV6_COMMAND(" + defsRef.project.Name + ", " + this.name + ", " + id.ToString() 
 						+ ", L\"" + this.displayName + "\", " + this.bEnabled.ToString().ToLower()
 						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\")\n";
 					break;
-				case 10:
+				case InvVC6CmdDefs.CREATE_INV8_COMMAND_subitems:
 					cppStr += "	CREATE_INV8_COMMAND(" + defsRef.project.Name + ", " + this.name + ", " + id.ToString() 
 						+ ", L\"" + this.displayName + "\", " + this.bEnabled.ToString().ToLower()
 						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\", " + this.hIcon + ", " + this.cmdType + ")\n";
 					break;
-				case 13:
+				case InvVC6CmdDefs.CREATE_INV9_COMMAND_subitems:
 					cppStr += "	CREATE_INV9_COMMAND(" + defsRef.project.Name + ", " + this.name + ", " + id.ToString() 
 						+ ", L\"" + this.displayName + "\", " + this.bEnabled.ToString().ToLower()
 						+ ", L\"" + this.tooltipSt + "\", L\"" + this.desc + "\", " + this.hIcon + ", " + this.cmdType
@@ -243,17 +243,17 @@ namespace InvAddInWiz7
 			string cppStr = "";
 			switch( this.defType )
 			{
-				case 5:
-				case 9:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_SHORT_subitems:
+				case InvVC6CmdDefs.CREATE_INV_COMMAND_subitems:
 					cppStr += "	DELETE_INV_COMMAND(m_" + name + "Cmd)\n";
 					break;
-				case 8:
+				case InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems:
 					cppStr += "	DELETE_INV6_COMMAND(" + name + ")\n";
 					break;
-				case 10:
+				case InvVC6CmdDefs.CREATE_INV8_COMMAND_subitems:
 					cppStr += "	DELETE_INV8_COMMAND(" + name + ")\n";
 					break;
-				case 13:
+				case InvVC6CmdDefs.CREATE_INV9_COMMAND_subitems:
 					cppStr += "	DELETE_INV9_COMMAND(" + name + ")\n";
 					break;
 			}

@@ -171,19 +171,19 @@ namespace InvAddInWiz7
 
 				switch (found.Count)
 				{
-					case 5: // CREATE_INV_COMMAND_SHORT
+					case CREATE_INV_COMMAND_SHORT_subitems:
 						_cmd.ParseCreateInvCommandShort (found) ;
 						break ;
-					case 9: // CREATE_INV_COMMAND
+					case CREATE_INV_COMMAND_subitems:
 						_cmd.ParseCreateInvCommand (found) ;
 						break ;
-					case 8: // CREATE_INV6_COMMAND
+					case CREATE_INV6_COMMAND_subitems:
 						_cmd.ParseCreateInv6Command (found) ;
 						break ;
-					case 10: // CREATE_INV8_COMMAND
+					case CREATE_INV8_COMMAND_subitems:
 						_cmd.ParseCreateInv8Command (found) ;
 						break ;
-					case 13: // CREATE_INV9_COMMAND
+					case CREATE_INV9_COMMAND_subitems:
 						_cmd.ParseCreateInv9Command (found) ;
 						break ;
 				}

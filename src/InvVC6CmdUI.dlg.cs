@@ -238,7 +238,7 @@ namespace InvAddInWiz7
 			}
 			// A deleted row stays gray, so SaveDataFromControl keeps its Deleted flag; only an
 			// old-style row that is not deleted shows peach.
-			else if (cmd.defType != 8)
+			else if (cmd.defType != InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems)
 			{
 				item.BackColor = Color.FromArgb(253,202,175);
 			}
@@ -332,7 +332,7 @@ namespace InvAddInWiz7
 			InvVC6CmdDefinition orgCmd = (InvVC6CmdDefinition)item.Tag;
 			InvVC6CmdDefinition cmd = new InvVC6CmdDefinition(ref orgCmd);
 			// The copy always uses the new mechanism, whatever the original's type, and is new.
-			cmd.defType = 8;
+			cmd.defType = InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems;
 			cmd.cmdState = InvVC6CmdDefinition.CommandState.New;
 
 			// The suffix starts at 0, so duplicating "Cmd" gives "Cmd0", then "Cmd1".
@@ -366,7 +366,7 @@ namespace InvAddInWiz7
 				else
 				{
 					// Undelete gives an old-style row its peach back.
-					item.BackColor = (((InvVC6CmdDefinition)item.Tag).defType != 8) ? Color.FromArgb(253,202,175) : Color.White;
+					item.BackColor = (((InvVC6CmdDefinition)item.Tag).defType != InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems) ? Color.FromArgb(253,202,175) : Color.White;
 				}
 
 			}
@@ -389,7 +389,7 @@ namespace InvAddInWiz7
 				// Clears the peach colour so CanEditDisplayName allows editing again.
 				item.BackColor = Color.White;
 				InvVC6CmdDefinition cmd = (InvVC6CmdDefinition)item.Tag;
-				cmd.defType = 8;
+				cmd.defType = InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems;
 				cmd.cmdState |= InvVC6CmdDefinition.CommandState.Modified;
 			}
 		}
@@ -405,7 +405,7 @@ namespace InvAddInWiz7
 				else
 					undeletedItem = true;
 				InvVC6CmdDefinition cmd = (InvVC6CmdDefinition)item.Tag;
-				if (cmd.defType != 8)
+				if (cmd.defType != InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems)
 					nbConocClsInv5++;
 			}
 
