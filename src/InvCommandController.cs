@@ -84,8 +84,7 @@ namespace InvAddInWiz7
 			{
 				if (ce.Kind == vsCMElement.vsCMElementClass)
 				{
-					VCCodeElement	vce = (VCCodeElement)ce;
-					VCCodeClass		vcc = (VCCodeClass)vce;
+					VCCodeClass		vcc = (VCCodeClass)ce;
 					foreach (CodeElement b in vcc.Bases)
 					{
 						// A class deriving from CApplicationAddInServerImpl marks the newer add-in

@@ -48,22 +48,17 @@ namespace InvAddInWiz7
 		/// </summary>
 		protected String[] FindAllInProject( string key )
 		{
-			String[] sa = FindAllInProjectItems( key, project.ProjectItems );
-
-			return sa;
+			return FindAllInProjectItems( key, project.ProjectItems );
 		}
 		protected String[] FindAllInProjectItems( string key, EnvDTE.ProjectItems prjItems )
 		{
 			string[] prjSa = new string[0];
 			string[] sa;
 
-			prjSa = new string[0];
-
 			// Folder items are recursed into, so matches in nested folders are gathered in item
 			// order.
 			foreach( EnvDTE.ProjectItem pi in prjItems )
 			{
-				sa = null;
 				// VC7 kind for folder
 				if( pi.Kind == "{6BB5F8F0-4483-11D3-8BCF-00C04F8EC28C}" )
 				{
@@ -104,7 +99,7 @@ namespace InvAddInWiz7
 			// window; the VC model is read directly.
 			if( prjItem.FileCodeModel.Language != "{B5E9BD32-6D3E-4B5D-925E-8A43B79820B4}" )
 			{
-				bool bPrjItemDocOpen = !( prjItem.Document == null ) ;
+				bool bPrjItemDocOpen = prjItem.Document != null;
 				opWin = Utils.GetProjectItemWindow( prjItem );
 
 				EnvDTE.TextDocument txtDoc = (TextDocument) prjItem.Document.Object( "TextDocument" );
@@ -125,8 +120,6 @@ namespace InvAddInWiz7
 				sp = vcFCM.StartPoint.CreateEditPoint();
 				ep = vcFCM.EndPoint.CreateEditPoint();
 			}
-
-			txtRgs = null;
 
 			while( sp.FindPattern( key, (int) vsFindOptions.vsFindOptionsRegularExpression,
 				ref ep, ref txtRgs ) )

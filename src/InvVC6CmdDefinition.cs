@@ -71,7 +71,6 @@ namespace InvAddInWiz7
 			this.bInTools	 = cmd.bInTools;
 			this.bVisible	 = cmd.bVisible;
 			this.bEnabled	 = cmd.bEnabled;
-			this.displayName = cmd.displayName;
 			this.hIcon		 = cmd.hIcon;
 			this.cmdType	 = cmd.cmdType;
 			this.cmdDisplayType = cmd.cmdDisplayType;

@@ -264,8 +264,6 @@ namespace InvAddInWiz7
 		/// </summary>
 		protected bool ValidateCmdName(ListViewItem item, ref string text)
 		{
-			InvVC6CmdDefinition cmd = (InvVC6CmdDefinition)item.Tag;
-
 			text = text.Trim();
 			text = text.Replace(" ","_");
 			for(int i=0; i<text.Length; i++)
@@ -507,11 +505,11 @@ namespace InvAddInWiz7
 				projectList.SelectedIndex = 0;
 			}
 			// With fewer than two projects the combo is disabled.
-			bool bEnableProjectController = ( projectList.Items.Count < 2 )?false:true;
+			bool bEnableProjectController = projectList.Items.Count >= 2;
 			projectList.Enabled = bEnableProjectController;
 
 			// Prefers the project that owns the active document, if that project is listed.
-			if (bEnableProjectController == true && devenv.ActiveDocument != null)
+			if (bEnableProjectController && devenv.ActiveDocument != null)
 			{
 				int id = projectList.FindStringExact(devenv.ActiveDocument.ProjectItem.ContainingProject.Name);
 				if (id != -1)

@@ -15,11 +15,9 @@ namespace InvAddInWiz7
 		public static string[] SplitAndTrim( string delimiters, string text )
 		{
 			char[] Delimeters = delimiters.ToCharArray();
-			string[] Fields;
+			string[] Fields = new string[0];
 			int nDelimeterLocation;
-			string[] Elements = new string[0];
 
-			Fields = Elements;
 			text = text.Trim();		// trim beginning & end
 			while ( text.Length > 0 )
 			{

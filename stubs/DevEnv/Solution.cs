@@ -147,7 +147,7 @@ namespace DevEnv
 	}
 
 	/// <summary>
-	/// A class: a CodeElement, also a VCCodeElement and VCCodeClass, with its bases by name.
+	/// A class: a CodeElement, also a VCCodeClass, with its bases by name.
 	/// </summary>
 	public class CodeClass : Part
 	{

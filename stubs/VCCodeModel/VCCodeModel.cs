@@ -10,10 +10,6 @@ namespace Microsoft.VisualStudio.VCCodeModel
 		TextPoint EndPoint { get; }
 	}
 
-	public interface VCCodeElement
-	{
-	}
-
 	public interface VCCodeClass
 	{
 		CodeElements Bases { get; }
