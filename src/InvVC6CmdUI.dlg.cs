@@ -395,7 +395,7 @@ namespace InvAddInWiz7
 		private void CommandListContextMenu_Popup(object sender, System.EventArgs e)
 		{
 			bool undeletedItem = false, deletedItem = false;
-			int nbConocClsInv5 = 0;
+			int nbInv5Cmds = 0;
 			foreach( ListViewItem item in CommandList.SelectedItems)
 			{
 				if (item.BackColor == Color.FromArgb(224,224,224))
@@ -404,7 +404,7 @@ namespace InvAddInWiz7
 					undeletedItem = true;
 				InvVC6CmdDefinition cmd = (InvVC6CmdDefinition)item.Tag;
 				if (cmd.defType != InvVC6CmdDefs.CREATE_INV6_COMMAND_subitems)
-					nbConocClsInv5++;
+					nbInv5Cmds++;
 			}
 
 			if (deletedItem && undeletedItem)
@@ -416,7 +416,7 @@ namespace InvAddInWiz7
 
 			// Convert is enabled only when every selected row is old-style. With nothing selected,
 			// 0 equals 0, so it is also enabled.
-			mnuItemConvert.Enabled = ( nbConocClsInv5 == CommandList.SelectedItems.Count );
+			mnuItemConvert.Enabled = ( nbInv5Cmds == CommandList.SelectedItems.Count );
 		}
 		/// <summary>
 		/// Copies list edits back into the definitions. A changed name is kept only for New
